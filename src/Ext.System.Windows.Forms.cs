@@ -11,9 +11,9 @@ namespace System.Windows.Forms
         {
             try
             {
-                // Waits while the control is tearing down, so the disposed check below sees the
-                // final state.
-                while (input.Disposing)
+                // From another thread, waits while the control is tearing down, so the disposed
+                // check below sees the final state.
+                while (input.Disposing && input.InvokeRequired)
                 {
                     Debug.WriteLine("Disposing");
                     Thread.Sleep(10);
@@ -33,7 +33,7 @@ namespace System.Windows.Forms
         {
             try
             {
-                while (input.Disposing)
+                while (input.Disposing && input.InvokeRequired)
                 {
                     Debug.WriteLine("Disposing");
                     Thread.Sleep(10);

@@ -27,7 +27,11 @@ public class ControlExtensionsTests
         var ranOnUiThread = false;
         form.Invoke(() => ranOnUiThread = !form.InvokeRequired);
         Assert.True(ranOnUiThread);
-        form.Invoke(form.Close);
+        // Neither waits on the UI thread mid-dispose.
+        var returned = new ManualResetEventSlim();
+        form.HandleDestroyed += (s, e) => { form.Invoke(() => form.BeginInvoke(() => { })); returned.Set(); };
+        form.BeginInvoke(form.Close);
+        Assert.True(returned.Wait(5000));
     }
 
     [Fact]
