@@ -21,7 +21,7 @@ namespace System.Windows.Forms
                 // Once disposal has finished the action is skipped and null is returned; otherwise
                 // the result comes from Control.Invoke, which blocks until the action has run on
                 // the control's UI thread.
-                return !input.IsDisposed ? input.Invoke((Delegate)action) : null;
+                return !input.IsDisposed ? input.Invoke(action) : null;
             }
             catch (ObjectDisposedException)
             {
@@ -40,7 +40,7 @@ namespace System.Windows.Forms
                 }
                 // Returns null rather than a handle when the control is already disposed, so
                 // callers must check before EndInvoke.
-                return !input.IsDisposed ? input.BeginInvoke((Delegate)action) : null;
+                return !input.IsDisposed ? input.BeginInvoke(action) : null;
             }
             catch (ObjectDisposedException)
             {
